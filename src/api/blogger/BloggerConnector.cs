@@ -42,6 +42,12 @@ namespace blog2blog.api.blogger
 		{
 			feedQuery = new FeedQuery();
 			service = new Service("blogger", _clientname);
+			service.RequestFactory.UseSSL = false;
+			string clientLoginUrl = new Config().clientLoginUrl;
+			if (clientLoginUrl != "")
+			{
+				((GDataGAuthRequestFactory)service.RequestFactory).Handler = clientLoginUrl;
+			}
 
 			networkCredential = new GDataCredentials(user.username, user.password);
 			service.Credentials = networkCredential;
@@ -125,7 +131,6 @@ namespace blog2blog.api.blogger
 							c.Scheme = "http://www.blogger.com/atom/ns#" ;
 							newEntry.Categories.Add(c);
 						}
-				this.lastSuccessful = entry;
 				try
 				{
 					service.Insert(user.journalurl, newEntry);
@@ -134,6 +139,7 @@ namespace blog2blog.api.blogger
 				{
 					service.Insert(user.journalurl, newEntry);
 				}
+				this.lastSuccessful = entry;
 				if (progressBar != null)
 				{
 					progressBar.PerformStep();

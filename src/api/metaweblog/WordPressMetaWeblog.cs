@@ -35,4 +35,13 @@ namespace blog2blog.api.metaweblog
 		public string postid;
 		public string[] categories;
 	}
+
+	// The MetaWeblog client for a WordPress blog's xmlrpc.php
+	internal class WordPressMetaWeblog : MetaWeblog
+	{
+		public WordPressMetaWeblog(string url)
+		{
+			this.Url = url;
+		}
+	}
 }

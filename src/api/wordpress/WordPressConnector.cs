@@ -54,6 +54,7 @@ namespace blog2blog.api.wordpress
 				post.description = entry.body;
 				post.dateCreated = entry.created ;
 				blog.newPost(username, username, passwd, post, true);
+				lastSuccessful = entry;
 				progressBar.PerformStep();
 				progressBar.Refresh();
 				downloadTextBox.Text = progressBar.Value.ToString() + " of " + journalSize.ToString();

@@ -11,7 +11,7 @@ namespace blog2blog
 {
 	public class LiveJournal
 	{
-		private static ILiveJournal LiveJournalInterface = (ILiveJournal)
+		internal static ILiveJournal LiveJournalInterface = (ILiveJournal)
 			XmlRpcProxyGen.Create(typeof(ILiveJournal));
 
 		private static readonly string _clientname = ConstReader.GetString("_clientname");

@@ -31,6 +31,7 @@ namespace blog2blog.api.livejournal
 		public LiveJournalConnector(User user)
 		{
 			this.user= user;
+			((XmlRpcClientProtocol) LiveJournal.LiveJournalInterface).Url= user.journalurl.ToString();
 			this.syncItems= null;
 			this.postsBackDated= true;
 
@@ -50,12 +51,12 @@ namespace blog2blog.api.livejournal
 				getSyncItems(); 
 			}
 			
-			DateTime earlyDateTime = syncItems.earliestDateTime(false)- oneSecond- firstTimeOffset;
-			
 			// total entries to fetch
 			int EntriesToDownLoad = syncItems.itemsToDownload();
 			
 			int EntriesLeft = syncItems.itemsToDownload() ;
+
+			DateTime earlyDateTime = syncItems.earliestDateTime(false)- oneSecond- firstTimeOffset;
 
 			int newTotalEntryCount = 1;
 
