@@ -47,6 +47,11 @@ namespace blog2blog.tests
 			Assert.Equal(3, connector.journalEntryCount());
 			Assert.Equal(3, LiveJournal.getTotalEntries("lj", "ljpass"));
 
+			// with back-dating off, an entry older than the journal's latest is refused
+			LiveJournalConnector notBackDated = new LiveJournalConnector(LiveJournalUser("lj", "ljpass"));
+			notBackDated.setArePostsBackDated(false);
+			Assert.ThrowsAny<Exception>(() => notBackDated.publish(BlogServer.Bar(), new TextBox(), BlogServer.MakeJournal(2)));
+
 			connector.deleteAll(BlogServer.Bar(), new TextBox());
 			Assert.Equal(0, connector.journalEntryCount());
 		}

@@ -115,7 +115,7 @@ namespace blog2blog.api.livejournal
 			//Enumerate through all of the entries in the view
 			foreach(Entry entry in journal.GetEntries())
 			{
-				LiveJournal.postevent(user.username, user.password, entry.body, entry.title, entry.published, journal.hasBackDatedPosts());
+				LiveJournal.postevent(user.username, user.password, entry.body, entry.title, entry.published, postsBackDated && journal.hasBackDatedPosts());
 				
 				lastSuccessful= entry;
 
