@@ -8,7 +8,7 @@ namespace blog2blog {
         XmlRpcStruct getchallenge();
 
         [XmlRpcMethod("LJ.XMLRPC.login")]
-        XmlRpcStruct login(XmlRpcStruct lgstrut);
+        XmlRpcStruct login(XmlRpcStruct login);
 
         [XmlRpcMethod("LJ.XMLRPC.getevents")]
         XmlRpcStruct getevents(XmlRpcStruct getevents);
@@ -23,6 +23,6 @@ namespace blog2blog {
         XmlRpcStruct postevent(XmlRpcStruct postevent);
 
         [XmlRpcMethod("LJ.XMLRPC.editevent")]
-        XmlRpcStruct editevent(XmlRpcStruct postevent);
+        XmlRpcStruct editevent(XmlRpcStruct editevent);
     }
 }
