@@ -62,13 +62,13 @@ namespace blog2blog.api.livejournal
 
 			int totalItemCount = 0;
 			// count the number of download calls
-			int numberCloseMoreThan50Calls = 0;
+			int numberOfDownloadCalls = 0;
 
 			try
 			{
 				while (EntriesLeft > 0 && newTotalEntryCount > 0)
 				{
-					numberCloseMoreThan50Calls= numberCloseMoreThan50Calls + 1;
+					numberOfDownloadCalls= numberOfDownloadCalls + 1;
 					
 					XmlRpcStruct result= LiveJournal.geteventsSync(user.username, user.password, earlyDateTime);
 					
