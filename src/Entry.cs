@@ -25,7 +25,7 @@ namespace blog2blog
         {
             entryID = eID.ToString();
             title = titleIn;
-            body = (bodyIn);
+            body = bodyIn;
             created = createdIn;
             published = publishedIn;
             updated = updatedIn;
@@ -38,7 +38,7 @@ namespace blog2blog
         {
             entryID = eID.ToString();
             title = titleIn;
-            body = (bodyIn);
+            body = bodyIn;
             created = createdIn;
             published = publishedIn;
             updated = updatedIn;

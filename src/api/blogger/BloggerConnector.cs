@@ -102,7 +102,6 @@ namespace blog2blog.api.blogger
 			initBloggerConnection();
 
 			int journalSize = journal.GetEntries().Count;
-			Config config = new Config();
 			if (journalSize > 50)
 			{
 				string message = "To prevent abuse, blogger limited the number of posts per day per blog.\n";

@@ -172,9 +172,7 @@ namespace blog2blog.api.livejournal
 		public int journalEntryCount()
 		{
 			getSyncItems();
-			int count= syncItems.Count;
-
-			return count;
+			return syncItems.Count;
 		}
 
 		// Get the last entry successfully published
