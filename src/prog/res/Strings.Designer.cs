@@ -111,7 +111,7 @@ namespace blog2blog.res {
 		}
 		
 		/// <summary>
-		///   Recherche une chaîne localisée semblable à LJ_cmtinfo.
+		///   Recherche une chaîne localisée semblable à L-.
 		///</summary>
 		internal static string _logentryprefix {
 			get {
